@@ -122,12 +122,11 @@ namespace HPSF_Resource
                                 while ((text3 = streamReader.ReadLine()) != null)
                                 {
                                     // A later matching line overrides an earlier one, and no match
-                                    // leaves "0". The two characters right after "=" are parsed,
-                                    // so the number must sit there. The parse accepts leading
-                                    // whitespace.
+                                    // leaves "0". The text after "=" is parsed without its percent
+                                    // sign, so "Percent file fragmentation = 12%" gives 12.
                                     if (text3.Contains("Percent file fragmentation"))
                                     {
-                                        text2 = text3.Substring(text3.IndexOf("=") + 1, 2);
+                                        text2 = text3.Substring(text3.IndexOf("=") + 1).Replace("%", "");
                                     }
                                 }
                             }
