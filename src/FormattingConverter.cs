@@ -94,7 +94,7 @@ namespace HPSF_Resource
                         // For example, index 2 gives "Disk: 3".
                         text = ("Disk: " + i.ToString());
                     }
-                    else if (text2.Contains("@F"))
+                    else if (text2.Contains("@F") && !text2.Contains("@Frag"))
                     {
                         // An empty or null name is shown as "(Local disk)".
                         if (string.IsNullOrEmpty((string)value))
@@ -136,13 +136,13 @@ namespace HPSF_Resource
                     }
                     else if (text2.Contains("@Frag"))
                     {
-                        if ((double)value > 99.0)
+                        if (System.Convert.ToDouble(value) > 99.0)
                         {
                             text = "";
                         }
                         else
                         {
-                            text = ((double)value).ToString() + "% " + "Fragmentation";
+                            text = System.Convert.ToDouble(value).ToString() + "% " + "Fragmentation";
                         }
                     }
                     else if (value.ToString().Length > 0)
@@ -260,6 +260,7 @@ namespace HPSF_Resource
                     }
                     else if (num2 < 1.0)
                     {
+                        num2 *= 1024.0;
                         text = num2.ToString("### MB");
                     }
                     result = text;
@@ -277,9 +278,9 @@ namespace HPSF_Resource
         }
 
         /// <summary>
-        /// Converts bytes to GiB with no unit, so "1610612736" gives "1.5". Under 1 GiB, a period
-        /// is followed by the first three characters of the MiB text, so 512 MiB gives ".512".
-        /// Shorter text throws and gives "".
+        /// Converts bytes to GiB with no unit, so "1610612736" gives "1.5" and 1005 MiB gives
+        /// ".98". Under 1000 MiB, a period is followed by the first three characters of the MiB
+        /// text, so 512 MiB gives ".512". Shorter text throws and gives "".
         /// </summary>
         private string siConvertSizeGB(object objSize)
         {
@@ -293,7 +294,7 @@ namespace HPSF_Resource
                     num /= 1024.0;
                     num /= 1024.0;
                     num /= 1024.0;
-                    if (num > 0.99)
+                    if (num >= 1000.0 / 1024.0)
                     {
                         text = num.ToString("#.##");
                     }

@@ -120,6 +120,7 @@ namespace HPSF_Resource
                 // Blocks until the scanner exits with no timeout, because the XML it writes is
                 // read right after.
                 process.WaitForExit();
+                process.Dispose();
                 XmlDocument xmlDocument = new XmlDocument();
                 if (File.Exists(this.getHPDOMPath() + "infoMiniHwScan.xml"))
                 {
@@ -393,10 +394,10 @@ namespace HPSF_Resource
                     else if (num < 1.0)
                     {
                         num *= 1024.0;
-                        // Keeps the first three characters of the MiB text, so 512.25 gives "512".
-                        // Text shorter than three characters, such as "50", throws and the result
-                        // is "".
-                        sz = num.ToString().Substring(0, 3) + " MB";
+                        // Keeps the first three characters of the MiB text, or four from 1000 MiB
+                        // up, so 512.25 gives "512" and 1005.5 gives "1005". Text shorter than
+                        // three characters, such as "50", throws and the result is "".
+                        sz = num.ToString().Substring(0, num < 1000.0 ? 3 : 4) + " MB";
                     }
                     result = sz;
                 }
