@@ -41,8 +41,6 @@ namespace HPSF_Resource
             this.driveList = new List<HardDrive>();
             try
             {
-                new csSettings();
-                int num = 0;
                 // Backslashes are doubled for the WQL string literal, so \\.\PHYSICALDRIVE0
                 // becomes \\\\.\\PHYSICALDRIVE0. A drive on any other interface type yields an
                 // empty list.
@@ -70,7 +68,6 @@ namespace HPSF_Resource
                     }
                     // Fields not read here are given empty strings, false and Unknown.
                     this.driveList.Add(new HardDrive(sDescription, sDeviceID, false, iDiskIndex, "", "", "", sInterfaceType, sManufacturer, sModel, "", false, sPNPDeviceID, "", csSettings.HDDTestStatus.Unknown, sTotalSize, volumeCount, vols));
-                    num++;
                 }
                 managementObjectSearcher.Dispose();
                 managementObjectCollection.Dispose();

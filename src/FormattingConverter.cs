@@ -29,7 +29,6 @@ namespace HPSF_Resource
             {
                 string text2 = parameter as string;
                 text = "";
-                csSettings hardDriveSettings = new csSettings();
                 // The marker tests are substring checks taken in order, and the first one found
                 // wins. A parameter containing two markers gets the earlier branch.
                 if (text2 != null && value != null)

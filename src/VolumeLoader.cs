@@ -149,8 +149,7 @@ namespace HPSF_Resource
         
         private int runDefrag(string strDrive)
         {
-            int result;
-            return result = 0;
+            return 0;
         }
         
         /// <summary>

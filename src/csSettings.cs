@@ -58,8 +58,7 @@ namespace HPSF_Resource
                 int num = 0;
                 foreach (System.Management.ManagementObject managementObject in managementObjectCollection)
                 {
-                    string text = (string)managementObject["DeviceID"];
-                    array[num] = text;
+                    array[num] = (string)managementObject["DeviceID"];
                     num++;
                 }
                 managementObjectSearcher.Dispose();
