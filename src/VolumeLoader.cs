@@ -12,18 +12,19 @@ namespace HPSF_Resource
     public class VolumeLoader
     {
         private int _VolumeCount;
-        private string[] DeviceId;
+        private string[] PartitionDeviceIds;
         private csSettings HDSettings = new csSettings();
 
         /// <summary>
         /// Records the DeviceID of each partition on the disk. Any query failure leaves VolumeCount
-        /// at 0 and DeviceId null. The ID goes into a single-quoted WQL literal unchanged.
+        /// at 0 and PartitionDeviceIds null. The ID goes into a single-quoted WQL literal
+        /// unchanged.
         /// </summary>
         internal VolumeLoader(string strDeviceID)
         {
             try
             {
-                int num = 0;
+                int index = 0;
                 string queryString = "ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + strDeviceID + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition";
                 System.Management.ObjectQuery objectQuery = new System.Management.ObjectQuery(queryString);
                 System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher(objectQuery);
@@ -31,11 +32,11 @@ namespace HPSF_Resource
                 if (managementObjectCollection != null)
                 {
                     this.VolumeCount = managementObjectCollection.Count;
-                    this.DeviceId = new string[this.VolumeCount];
+                    this.PartitionDeviceIds = new string[this.VolumeCount];
                     foreach (System.Management.ManagementObject managementObject in managementObjectCollection)
                     {
-                        this.DeviceId[num] = (string)managementObject["DeviceID"];
-                        num++;
+                        this.PartitionDeviceIds[index] = (string)managementObject["DeviceID"];
+                        index++;
                     }
                     managementObjectCollection.Dispose();
                 }
@@ -59,86 +60,86 @@ namespace HPSF_Resource
         
         /// <summary>
         /// Returns one Volume per logical disk found. The array is sized by partition count, so
-        /// partitions without a logical disk leave null entries at the end, and only the first num
-        /// entries are filled. A failure for any volume returns null for all of them.
+        /// partitions without a logical disk leave null entries at the end, and only the first
+        /// count entries are filled. A failure for any volume returns null for all of them.
         /// </summary>
         public Volume[] loadVolumeinfo(bool bRunDefrag)
         {
             Volume[] result;
             try
             {
-                Volume[] array = new Volume[this.VolumeCount];
-                int num = 0;
-                // If the constructor failed, DeviceId is null and this throws, so the result is
-                // null.
-                for (int i = 0; i < this.DeviceId.Length; i++)
+                Volume[] volumes = new Volume[this.VolumeCount];
+                int count = 0;
+                // If the constructor failed, PartitionDeviceIds is null and this throws, so the
+                // result is null.
+                for (int i = 0; i < this.PartitionDeviceIds.Length; i++)
                 {
-                    string queryString = "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + this.DeviceId[i] + "'} where AssocClass = Win32_LogicalDiskToPartition";
+                    string queryString = "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + this.PartitionDeviceIds[i] + "'} where AssocClass = Win32_LogicalDiskToPartition";
                     System.Management.ObjectQuery objectQuery = new System.Management.ObjectQuery(queryString);
                     System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher(objectQuery);
                     System.Management.ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
                     foreach (System.Management.ManagementObject managementObject in managementObjectCollection)
                     {
-                        array[num] = new Volume();
-                        array[num].DriveLetter = (string)managementObject["DeviceID"];
-                        array[num].FileSystem = (string)managementObject["FileSystem"];
-                        array[num].TotalSize = Convert.ToString(managementObject["Size"]);
+                        volumes[count] = new Volume();
+                        volumes[count].DriveLetter = (string)managementObject["DeviceID"];
+                        volumes[count].FileSystem = (string)managementObject["FileSystem"];
+                        volumes[count].TotalSize = Convert.ToString(managementObject["Size"]);
 
                         string volumename = (string)managementObject["VolumeName"];
                         // Only an empty label becomes "N/A", and a null one stays null.
                         if (volumename == "") volumename = "N/A";
-                        array[num].VolumeName = volumename;
+                        volumes[count].VolumeName = volumename;
                         // For example, Size 107374182400 (100 GiB) and FreeSpace 32212254720 (30
                         // GiB) give "30" percent, "30 GB" free and "70 GB" used.
-                        array[num].FreeSpacePercent = getFreeSpacePercent(array[num].TotalSize, Convert.ToString(managementObject["FreeSpace"]));
-                        array[num].FreeSpace = this.HDSettings.ConvertFriendlySize(Convert.ToString(managementObject["FreeSpace"]));
-                        double num2 = Convert.ToDouble(array[num].TotalSize) - Convert.ToDouble(managementObject["FreeSpace"]);
-                        array[num].UsedSpace = this.HDSettings.ConvertFriendlySize(num2.ToString());
+                        volumes[count].FreeSpacePercent = getFreeSpacePercent(volumes[count].TotalSize, Convert.ToString(managementObject["FreeSpace"]));
+                        volumes[count].FreeSpace = this.HDSettings.ConvertFriendlySize(Convert.ToString(managementObject["FreeSpace"]));
+                        double usedSpace = Convert.ToDouble(volumes[count].TotalSize) - Convert.ToDouble(managementObject["FreeSpace"]);
+                        volumes[count].UsedSpace = this.HDSettings.ConvertFriendlySize(usedSpace.ToString());
 
-                        num++;
+                        count++;
                     }
                     managementObjectSearcher.Dispose();
                     managementObjectCollection.Dispose();
                 }
                 // Fragmentation is filled in a second pass, after all the WMI collections are
                 // disposed.
-                for (int j = 0; j < num; j++)
+                for (int j = 0; j < count; j++)
                 {
                     if (bRunDefrag)
                     {
                         // Report files are keyed by the letter alone, so "C:" becomes "C".
-                        string text = array[j].DriveLetter.Substring(0, 1);
-                        if (this.HDSettings.isDefragNeeded(text))
+                        string driveLetter = volumes[j].DriveLetter.Substring(0, 1);
+                        if (this.HDSettings.isDefragNeeded(driveLetter))
                         {
-                            array[j].Fragmentation = this.runDefrag(text);
+                            volumes[j].Fragmentation = this.runDefrag(driveLetter);
                         }
                         else
                         {
-                            string path = this.HDSettings.getHPDOMPath() + "hphddefrag" + text + ".txt";
-                            string text2 = "0";
+                            string path = this.HDSettings.getHPDOMPath() + "hphddefrag" + driveLetter + ".txt";
+                            string fragmentation = "0";
                             using (System.IO.StreamReader streamReader = new System.IO.StreamReader(path))
                             {
-                                string text3;
-                                while ((text3 = streamReader.ReadLine()) != null)
+                                string line;
+                                while ((line = streamReader.ReadLine()) != null)
                                 {
                                     // A later matching line overrides an earlier one, and no match
                                     // leaves "0". The text after "=" is parsed without its percent
                                     // sign, so "Percent file fragmentation = 12%" gives 12.
-                                    if (text3.Contains("Percent file fragmentation"))
+                                    if (line.Contains("Percent file fragmentation"))
                                     {
-                                        text2 = text3.Substring(text3.IndexOf("=") + 1).Replace("%", "");
+                                        fragmentation = line.Substring(line.IndexOf("=") + 1).Replace("%", "");
                                     }
                                 }
                             }
-                            array[j].Fragmentation = Convert.ToInt32(text2);
+                            volumes[j].Fragmentation = Convert.ToInt32(fragmentation);
                         }
                     }
                     else
                     {
-                        array[j].Fragmentation = 888;
+                        volumes[j].Fragmentation = 888;
                     }
                 }
-                result = array;
+                result = volumes;
             }
             catch (Exception)
             {
@@ -164,15 +165,15 @@ namespace HPSF_Resource
             {
                 if (strSize != null && strSize.Length > 0 && (strFree != null && strFree.Length > 0))
                 {
-                    double num = Convert.ToDouble(strSize);
-                    double num2 = Convert.ToDouble(strFree);
-                    num /= 1024.0;
-                    num /= 1024.0;
-                    num2 /= 1024.0;
-                    num2 /= 1024.0;
-                    double value = num2 / num * 100.0;
-                    value = Math.Round(value, 0);
-                    result = Convert.ToString(value);
+                    double size = Convert.ToDouble(strSize);
+                    double free = Convert.ToDouble(strFree);
+                    size /= 1024.0;
+                    size /= 1024.0;
+                    free /= 1024.0;
+                    free /= 1024.0;
+                    double percent = free / size * 100.0;
+                    percent = Math.Round(percent, 0);
+                    result = Convert.ToString(percent);
                 }
                 else
                 {
