@@ -27,54 +27,54 @@ namespace HPSF_Resource
        
             try
             {
-                string text2 = parameter as string;
+                string format = parameter as string;
                 text = "";
                 // The marker tests are substring checks taken in order, and the first one found
                 // wins. A parameter containing two markers gets the earlier branch.
-                if (text2 != null && value != null)
+                if (format != null && value != null)
                 {
-                    if (text2.Contains("siDate"))
+                    if (format.Contains("siDate"))
                     {
                         // The parameter is also the composite format string, so it must hold a
                         // valid placeholder such as {0:d}. The marker text itself prints as
                         // literal text.
                         value = System.Convert.ToDateTime(value);
-                        text = string.Format(culture, text2, value);
+                        text = string.Format(culture, format, value);
                     }
-                    else if (text2.Contains("@K"))
+                    else if (format.Contains("@K"))
                     {
                         // The size helpers cast value to string, so a numeric value throws and
                         // shows "".
                         text = siConvertSizeMbps(value);
                     }
-                    else if (text2.Contains("@M"))
+                    else if (format.Contains("@M"))
                     {
                         text = siConvertSizeKB(value);
                     }
-                    else if (text2.Contains("@N"))
+                    else if (format.Contains("@N"))
                     {
                         text = siConvertSizeMB(value);
                     }
-                    else if (text2.Contains("@G"))
+                    else if (format.Contains("@G"))
                     {
                         text = siConvertSizeGB(value);
                     }
-                    else if (text2.Contains("@R"))
+                    else if (format.Contains("@R"))
                     {
                         text = siConvertSizeMemMB(value);
                     }
-                    else if (text2.Contains("@B"))
+                    else if (format.Contains("@B"))
                     {
                         text = siConvertSizeMemGB(value);
                     }
-                    else if (text2.Contains("@I"))
+                    else if (format.Contains("@I"))
                     {
                         // Shows a zero-based index as one-based, so 0 gives "1".
                         i = System.Convert.ToInt32(value);
                         i++;
                         text = i.ToString();
                     }
-                    else if (text2.Contains("@S"))
+                    else if (format.Contains("@S"))
                     {
                         // The value must be a string. Only numbers above 1 get " MHz", so "0" and
                         // "1" show "".
@@ -86,14 +86,14 @@ namespace HPSF_Resource
                             }
                         }
                     }
-                    else if (text2.Contains("@D"))
+                    else if (format.Contains("@D"))
                     {
                         i = System.Convert.ToInt32(value);
                         i++;
                         // For example, index 2 gives "Disk: 3".
                         text = ("Disk: " + i.ToString());
                     }
-                    else if (text2.Contains("@F") && !text2.Contains("@Frag"))
+                    else if (format.Contains("@F") && !format.Contains("@Frag"))
                     {
                         // An empty or null name is shown as "(Local disk)".
                         if (string.IsNullOrEmpty((string)value))
@@ -105,19 +105,19 @@ namespace HPSF_Resource
                             text = "(" + (string)value + ")";
                         }
                     }
-                    else if (text2.Contains("$"))
+                    else if (format.Contains("$"))
                     {
                         if (!string.IsNullOrEmpty((string)value))
                         {
                             // The parameter names a label key wrapped in $ and braces, so "{$Key}"
                             // becomes "Key".
-                            string getLanguageNameSpace = text2.Replace("$", "");
-                            getLanguageNameSpace = getLanguageNameSpace.Replace("{", "").Replace("}", "");
+                            string labelKey = format.Replace("$", "");
+                            labelKey = labelKey.Replace("{", "").Replace("}", "");
                             // Application.Current.Properties must hold an XmlDocument under
                             // "SystemInfoItems". If it is absent, the cast or the lookup throws
                             // and the result is "".
                             System.Xml.XmlDocument systemInfoItems = (System.Xml.XmlDocument)Application.Current.Properties["SystemInfoItems"];
-                            if (getLanguageNameSpace == "SIDriveStatus")
+                            if (labelKey == "SIDriveStatus")
                             {
                                 System.Xml.XmlDocument systemInfoSI = (System.Xml.XmlDocument)Application.Current.Properties["SystemInfoSI"];
                                 // For drive status, value is a disk Index and is replaced by that
@@ -127,13 +127,13 @@ namespace HPSF_Resource
                                 value = xmlNode.SelectSingleNode("PROPERTY[@NAME='SmartStatus']").InnerText;
                             }
                             // When no label has that SIName, the result stays "".
-                            if (systemInfoItems.SelectSingleNode("SI_CATEGORIES/CATEGORY[@Name='Master']/SUBCATEGORY[@Key='" + getLanguageNameSpace + "']/LABEL[@SIName='" + value.ToString() + "']") != null)
+                            if (systemInfoItems.SelectSingleNode("SI_CATEGORIES/CATEGORY[@Name='Master']/SUBCATEGORY[@Key='" + labelKey + "']/LABEL[@SIName='" + value.ToString() + "']") != null)
                             {
-                                text = systemInfoItems.SelectSingleNode("SI_CATEGORIES/CATEGORY[@Name='Master']/SUBCATEGORY[@Key='" + getLanguageNameSpace + "']/LABEL[@SIName='" + value.ToString() + "']").InnerText;
+                                text = systemInfoItems.SelectSingleNode("SI_CATEGORIES/CATEGORY[@Name='Master']/SUBCATEGORY[@Key='" + labelKey + "']/LABEL[@SIName='" + value.ToString() + "']").InnerText;
                             }
                         }
                     }
-                    else if (text2.Contains("@Frag"))
+                    else if (format.Contains("@Frag"))
                     {
                         if (System.Convert.ToDouble(value) > 99.0)
                         {
@@ -150,7 +150,7 @@ namespace HPSF_Resource
                         // parameter. For example, "3.14159" with "{0:N1}" gives "3.1", with a
                         // culture-dependent separator.
                         value = System.Convert.ToDouble(value);
-                        text = string.Format(culture, text2, value);
+                        text = string.Format(culture, format, value);
                     }
                     else
                     {
