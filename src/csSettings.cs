@@ -108,7 +108,7 @@ namespace HPSF_Resource
             bool result;
             try
             {
-                string text = _HardDrive.PNPDeviceID.Trim();
+                string pnpDeviceId = _HardDrive.PNPDeviceID.Trim();
                 Process process = new Process();
                 ProcessStartInfo processStartInfo = new ProcessStartInfo();
                 processStartInfo.FileName = this.getHPDOMPath() + "MiniHwScan.exe";
@@ -134,10 +134,10 @@ namespace HPSF_Resource
                     {
                         for (int i = 0; i < xmlNodeList.Count; i++)
                         {
-                            string value = xmlNodeList[i].Attributes["PNPDeviceID"].Value;
+                            string nodePnpDeviceId = xmlNodeList[i].Attributes["PNPDeviceID"].Value;
                             // Both IDs are trimmed and the first matching node decides. Only the
                             // exact text "YES" counts as available.
-                            if (value.Trim() == text.Trim())
+                            if (nodePnpDeviceId.Trim() == pnpDeviceId.Trim())
                             {
                                 result = (xmlNodeList[i].Attributes["Available"].Value == "YES");
                                 return result;
@@ -223,15 +223,15 @@ namespace HPSF_Resource
             string result;
             try
             {
-                string text = "";
+                string prefix = "";
                 if (Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\MellaDor\\HPActiveSupport") != null)
                 {
                     if (Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\MellaDor\\HPActiveSupport").GetValue("Version", null) != null)
                     {
-                        text = "Wow6432Node\\";
+                        prefix = "Wow6432Node\\";
                     }
                 }
-                result = text;
+                result = prefix;
             }
             catch
             {
